@@ -1,7 +1,6 @@
 using BlazorBootstrap;
 using CyraLia.Shared.Resources;
 using CyraLia.Web.Layout;
-using CyraLia.Web.Scripts;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

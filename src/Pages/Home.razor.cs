@@ -1,7 +1,6 @@
 using BlazorBootstrap;
 using CyraLia.Shared.DTOs;
 using CyraLia.Web.Model;
-using CyraLia.Web.Scripts;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

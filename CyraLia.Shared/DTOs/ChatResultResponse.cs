@@ -1,0 +1,7 @@
+namespace CyraLia.Shared.DTOs
+{
+    public class ChatResultResponse
+    {
+        public string Content { get; set; }
+    }
+}
