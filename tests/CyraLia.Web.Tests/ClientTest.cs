@@ -6,7 +6,9 @@ using CyraLia.Web.Authentication;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace CyraLia.Web.Tests;
 
@@ -23,6 +25,8 @@ public abstract class ClientTest : BunitContext
     {
         Services.AddScoped(sp => new HttpClient(Api) { BaseAddress = new Uri("http://localhost/") });
         Services.AddSingleton<ILocalStorageService>(Storage);
+        // bUnit puts a placeholder authorization service in first; the client's own takes its place.
+        Services.RemoveAll<IAuthorizationService>();
         Services.AddAuthorizationCore();
         Services.AddCascadingAuthenticationState();
         Services.AddScoped<AuthenticationStateProvider, CustomAuthenticationStateProvider>();
