@@ -51,4 +51,13 @@ public class SignInTests : ClientTest
         Assert.NotNull(cut.Find("a[href=reenviar-email]"));
         Assert.Empty(Storage.Items);
     }
+
+    [Fact]
+    public void An_empty_field_stops_the_sign_in_request()
+    {
+        var cut = SubmitLogin("ana@exemplo.com", "");
+
+        Assert.Empty(Api.Requests);
+        Assert.Equal("Senha é obrigatório", cut.Find(".invalid-feedback").TextContent);
+    }
 }
