@@ -59,10 +59,7 @@ public class AccountTests : ClientTest
         Api.Respond = _ => Text("falha", HttpStatusCode.InternalServerError);
 
         var register = SubmitRegister("Senha1!", "Senha1!", acceptTerms: true);
-        var login = Render<Login>();
-        login.Find("input[autocomplete=username]").Change("ana@exemplo.com");
-        login.Find("input[type=password]").Change("Senha1!");
-        login.Find("form").Submit();
+        var login = SubmitLogin("ana@exemplo.com", "Senha1!");
 
         Assert.Equal(Resource.Error, register.Find(".toast-danger .toast-body").TextContent);
         Assert.Empty(register.FindAll("div.invalid-feedback"));

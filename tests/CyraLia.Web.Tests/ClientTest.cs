@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using Blazored.LocalStorage;
 using Bunit;
+using CyraLia.Web.Pages;
 using CyraLia.Web.Authentication;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Components;
@@ -40,6 +41,15 @@ public abstract class ClientTest : BunitContext
         Storage.Items["Token"] = "token-1";
         Storage.Items["RefreshToken"] = "refresh-1";
         Storage.Items["Email"] = email;
+    }
+
+    protected IRenderedComponent<Login> SubmitLogin(string email, string password)
+    {
+        var cut = Render<Login>();
+        cut.Find("input[autocomplete=username]").Change(email);
+        cut.Find("input[type=password]").Change(password);
+        cut.Find("form").Submit();
+        return cut;
     }
 
     protected static HttpResponseMessage Json<T>(T body, HttpStatusCode status = HttpStatusCode.OK) =>

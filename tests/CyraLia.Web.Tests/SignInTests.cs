@@ -11,15 +11,6 @@ namespace CyraLia.Web.Tests;
 
 public class SignInTests : ClientTest
 {
-    private IRenderedComponent<Login> SubmitLogin(string email, string password)
-    {
-        var cut = Render<Login>();
-        cut.Find("input[autocomplete=username]").Change(email);
-        cut.Find("input[type=password]").Change(password);
-        cut.Find("form").Submit();
-        return cut;
-    }
-
     [Fact]
     public async Task Signing_in_stores_the_session_and_goes_home()
     {
