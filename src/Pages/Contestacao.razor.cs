@@ -1,6 +1,7 @@
 using System.Linq.Expressions;
 using BlazorBootstrap;
 using CyraLia.Shared.DTOs;
+using CyraLia.Shared.Resources;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -101,7 +102,7 @@ public class Contestacao : ComponentBase
 
                 AddField<InputText>(form, 34, "Author", "Autor", "Author", "150", null,
                     model.Author, value => model.Author = value, () => model.Author);
-                AddField<InputText>(form, 48, "textAreaInput", "Réu", "Defendant", "150", null,
+                AddField<InputText>(form, 48, "Defendant", "Réu", "Defendant", "150", null,
                     model.Defendant, value => model.Defendant = value, () => model.Defendant);
                 AddField<InputTextArea>(form, 62, "textAreaInput", "Resumo dos fatos", "textAreaInput", "5000", "height: 200px;",
                     model.FactsSummary, value => model.FactsSummary = value, () => model.FactsSummary);
@@ -308,7 +309,7 @@ public class Contestacao : ComponentBase
         {
             showSpinner = true;
             isButtonDisable = true;
-            initialPetitionResponse = await JuridicoApiService.CreateInitialPetition(model);
+            initialPetitionResponse = await JuridicoApiService.CreateInitialPetition(model) ?? throw new HttpRequestException();
 
             // Flags change only after the await succeeds, so a failed request leaves the user on
             // step 1 with the entries intact.
@@ -320,7 +321,7 @@ public class Contestacao : ComponentBase
         {
             showSpinner = false;
             isButtonDisable = false;
-            throw;
+            ShowMessage(ToastType.Danger, Resource.Error, autoHide: true);
         }
         finally
         {
@@ -339,7 +340,7 @@ public class Contestacao : ComponentBase
         {
             showSpinner = true;
             isButtonDisable = true;
-            initialPetitionPart2Response = await JuridicoApiService.CreateInitialPetitionFinal(initialPetitionResponse);
+            initialPetitionPart2Response = await JuridicoApiService.CreateInitialPetitionFinal(initialPetitionResponse) ?? throw new HttpRequestException();
 
             // As in HandleValidSubmit, the step changes only after a successful response, so the
             // edited review data survives a failure.
@@ -351,8 +352,7 @@ public class Contestacao : ComponentBase
         {
             showSpinner = false;
             isButtonDisable = false;
-
-            throw;
+            ShowMessage(ToastType.Danger, Resource.Error, autoHide: true);
         }
         finally
         {

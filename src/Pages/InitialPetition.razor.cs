@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using CyraLia.Shared.DTOs;
+using CyraLia.Shared.Resources;
 using CyraLia.Web.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -148,7 +149,7 @@ public class InitialPetition : ComponentBase
             RenderTextField<InputText>(form, 1, "Author", "Autor", "Author", "150", null,
                 petition.Author, value => petition.Author = value, () => petition.Author, true);
 
-            RenderTextField<InputText>(form, 2, "textAreaInput", "Réu", "Defendant", "150", null,
+            RenderTextField<InputText>(form, 2, "Defendant", "Réu", "Defendant", "150", null,
                 petition.Defendant, value => petition.Defendant = value, () => petition.Defendant, true);
 
             RenderTextField<InputTextArea>(form, 3, "textAreaInput", "Resumo dos fatos", "textAreaInput", "5000", "height: 200px;",
@@ -363,7 +364,7 @@ public class InitialPetition : ComponentBase
             showSpinner = true;
             isButtonDisable = true;
 
-            initialPetitionResponse = await JuridicoApiService.CreateInitialPetition(petition);
+            initialPetitionResponse = await JuridicoApiService.CreateInitialPetition(petition) ?? throw new HttpRequestException();
 
             // The page moves to step 2 only after the call returns; if it throws, these flags are
             // never reached and the step 1 form stays on screen with its entered values.
@@ -375,9 +376,9 @@ public class InitialPetition : ComponentBase
         {
             showSpinner = false;
             isButtonDisable = false;
-            // Rethrowing after resetting the flags hands the exception on to the caller, and the
-            // spinner is already hidden when it does.
-            throw;
+            // A failed call, or one the service answers with nothing, keeps the form and shows the
+            // error toast.
+            ShowMessage(BlazorBootstrap.ToastType.Danger, Resource.Error, autoHide: true);
         }
         finally
         {
@@ -402,7 +403,7 @@ public class InitialPetition : ComponentBase
 
             // The reviewed and possibly edited step 2 model is sent, so the user's changes to the
             // drafted fields feed the final petition.
-            initialPetitionPart2Response = await JuridicoApiService.CreateInitialPetitionFinal(initialPetitionResponse);
+            initialPetitionPart2Response = await JuridicoApiService.CreateInitialPetitionFinal(initialPetitionResponse) ?? throw new HttpRequestException();
 
             // Step 3 replaces step 2 only when the final call succeeds.
             showPart2 = false;
@@ -413,7 +414,7 @@ public class InitialPetition : ComponentBase
         {
             showSpinner = false;
             isButtonDisable = false;
-            throw;
+            ShowMessage(BlazorBootstrap.ToastType.Danger, Resource.Error, autoHide: true);
         }
         finally
         {

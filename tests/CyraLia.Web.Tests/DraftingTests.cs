@@ -2,6 +2,7 @@ using System.Net;
 using System.Text.Json;
 using Bunit;
 using CyraLia.Shared.DTOs;
+using CyraLia.Shared.Resources;
 using CyraLia.Web.Pages;
 using Microsoft.AspNetCore.Components;
 using Xunit;
@@ -82,6 +83,33 @@ public class DraftingTests : ClientTest
         Assert.Contains("Total de tokens enviado: 12", cut.Markup);
         Assert.Contains("Total de tokens recebido: 30", cut.Markup);
         Assert.Contains("Total: 42", cut.Markup);
+    }
+
+    [Theory]
+    [InlineData(typeof(InitialPetition))]
+    [InlineData(typeof(Contestacao))]
+    public void A_failed_request_keeps_the_step_and_shows_the_error_toast(Type page)
+    {
+        var answers = new Queue<Func<HttpResponseMessage>>([
+            () => new HttpResponseMessage(HttpStatusCode.InternalServerError),
+            () => Json(Drafted),
+            () => throw new HttpRequestException("sem rede")]);
+        Api.Respond = _ => answers.Dequeue()();
+        var cut = RenderPage(page);
+
+        FillStep1(cut);
+
+        Assert.Equal("Ana", cut.Find("input#Author").GetAttribute("value"));
+        Assert.Equal(Resource.Error, cut.Find(".toast-danger .toast-body").TextContent);
+        Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled"));
+
+        cut.Find("form").Submit();
+        cut.FindAll("input")[2].Change("R$ 2.000,00");
+        cut.Find("form").Submit();
+
+        Assert.Equal(3, Api.Requests.Count);
+        Assert.Equal("R$ 2.000,00", cut.FindAll("input")[2].GetAttribute("value"));
+        Assert.Equal(2, cut.FindAll(".toast-danger").Count);
     }
 
     [Fact]
