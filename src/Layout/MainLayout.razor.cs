@@ -15,7 +15,7 @@ namespace CyraLia.Web.Layout
     /// sidebar and the page body.
     /// </summary>
     [Authorize]
-    public class MainLayout : LayoutComponentBase
+    public class MainLayout : LayoutComponentBase, IDisposable
     {
         /// <summary>
         /// CSS isolation attribute. It must match the literal attribute inside every markup string
@@ -156,8 +156,7 @@ namespace CyraLia.Web.Layout
         }
 
         /// <summary>
-        /// The class does not declare IDisposable, so the framework will not call this
-        /// automatically.
+        /// Called by the renderer when the layout is removed, through IDisposable.
         /// </summary>
         public void Dispose()
         {

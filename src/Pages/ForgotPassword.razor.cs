@@ -21,7 +21,7 @@ namespace CyraLia.Web.Pages;
 [AllowAnonymous]
 [Layout(typeof(EmptyLayout))]
 [Route("/esqueci-senha")]
-public class ForgotPassword : ComponentBase
+public class ForgotPassword : ComponentBase, IDisposable
 {
     /// <summary>
     /// The Toasts component receives this same list; ShowMessage appends to it, and the new toast
@@ -227,8 +227,7 @@ public class ForgotPassword : ComponentBase
     }
 
     /// <summary>
-    /// The class does not implement IDisposable, so the framework does not call this when the
-    /// component is torn down; a pending timer is disposed only by the handler itself.
+    /// Called by the renderer when the page is left, so a pending timer no longer fires.
     /// </summary>
     public void Dispose()
     {

@@ -23,7 +23,7 @@ namespace CyraLia.Web.Pages;
 [AllowAnonymous]
 [Layout(typeof(CyraLia.Web.Layout.EmptyLayout))]
 [Route("/registrar")]
-public class Register : ComponentBase
+public class Register : ComponentBase, IDisposable
 {
     [Inject] private IJuridicoApiService JuridicoApiService { get; set; } = default!;
 
@@ -55,8 +55,8 @@ public class Register : ComponentBase
             {
                 ShowMessage(ToastType.Success, "Em breve você receberá um email com as informações pra confirmar seu email", "Conta criada com sucesso!");
                 // One-shot 8000 ms timer gives the user time to read the success toast before
-                // leaving the page. A second successful submit replaces the field, leaving the
-                // earlier timer undisposed and still due to fire.
+                // leaving the page. A second successful submit disposes the earlier timer first.
+                _timer?.Dispose();
                 _timer = new System.Timers.Timer(8000);
                 _timer.Elapsed += NavigateToNewPage;
                 _timer.AutoReset = false;
@@ -126,8 +126,7 @@ public class Register : ComponentBase
     }
 
     /// <summary>
-    /// The class does not implement IDisposable, so the renderer does not call this on its own;
-    /// only an explicit call disposes the timer.
+    /// Called by the renderer when the page is left, so a pending timer no longer fires.
     /// </summary>
     public void Dispose()
     {
@@ -147,8 +146,7 @@ public class Register : ComponentBase
         builder.CloseComponent();
         builder.AddMarkupContent(4, "\r\n\r\n\r\n\r\n");
         builder.OpenComponent<PageTitle>(5);
-        // The browser tab title reads "Login" even though this is the sign-up page.
-        builder.AddAttribute(6, "ChildContent", (RenderFragment)(titleBuilder => titleBuilder.AddContent(7, "Login")));
+        builder.AddAttribute(6, "ChildContent", (RenderFragment)(titleBuilder => titleBuilder.AddContent(7, "Cadastre-se")));
         builder.CloseComponent();
         builder.AddMarkupContent(8, "\r\n\r\n");
         builder.OpenElement(9, "div");
@@ -177,12 +175,12 @@ public class Register : ComponentBase
         builder.AddComponentParameter(30, "FormName", "register");
         builder.AddAttribute(31, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
         {
-            // Rendered with the invalid-feedback class, which Bootstrap hides unless a sibling
-            // input is marked invalid.
+            // d-block shows the invalid-feedback text, which Bootstrap otherwise hides unless a
+            // sibling input is marked invalid.
             if (!string.IsNullOrEmpty(errorMessage))
             {
                 formBuilder.OpenElement(32, "div");
-                formBuilder.AddAttribute(33, "class", "invalid-feedback");
+                formBuilder.AddAttribute(33, "class", "invalid-feedback d-block");
                 formBuilder.AddContent(34, errorMessage);
                 formBuilder.CloseElement();
             }

@@ -22,7 +22,7 @@ namespace CyraLia.Web.Pages;
 [AllowAnonymous]
 [Layout(typeof(CyraLia.Web.Layout.EmptyLayout))]
 [Route("/reenviar-email")]
-public class ResendEmail : ComponentBase
+public class ResendEmail : ComponentBase, IDisposable
 {
     [Inject] private IJuridicoApiService JuridicoApiService { get; set; } = default!;
 
@@ -114,7 +114,7 @@ public class ResendEmail : ComponentBase
     }
 
     /// <summary>
-    /// Not bound to IDisposable, so only an explicit call disposes the timer.
+    /// Called by the renderer when the page is left, so a pending timer no longer fires.
     /// </summary>
     public void Dispose()
     {
