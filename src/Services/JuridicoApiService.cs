@@ -56,15 +56,13 @@ public JuridicoApiService(
 
         public async Task<HttpResponseMessage?> ForgotPassword(string email)
         {
-            // The email is placed raw into the path with no escaping, so characters such as '/' or
-            // '?' change the route that is requested.
-            var response = await _httpClient.GetAsync($"api/v1/Security/Account/ForgotPassword/{email}");
+            var response = await _httpClient.GetAsync($"api/v1/Security/Account/ForgotPassword/{Uri.EscapeDataString(email)}");
             return response;
         }
 
         public async Task<HttpResponseMessage?> ResendEmailConfirmation(string email)
         {
-            var response = await _httpClient.GetAsync($"api/v1/Security/Account/ResendEmailConfirmation/{email}");
+            var response = await _httpClient.GetAsync($"api/v1/Security/Account/ResendEmailConfirmation/{Uri.EscapeDataString(email)}");
             return response;
             
         }

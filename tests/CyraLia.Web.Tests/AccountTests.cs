@@ -38,7 +38,7 @@ public class AccountTests : ClientTest
 
         var cut = SubmitRegister("Senha1!", "Senha1!", acceptTerms: true);
 
-        Assert.Equal("Este email já está cadastrado.", cut.Find("div.invalid-feedback").TextContent);
+        Assert.Equal("Este email já está cadastrado.", cut.Find("div.invalid-feedback.d-block").TextContent);
         Assert.Empty(cut.FindAll(".toast"));
     }
 
@@ -94,7 +94,7 @@ public class AccountTests : ClientTest
         cut.Find("input").Change("ana@exemplo.com");
         cut.Find("form").Submit();
 
-        Assert.Equal("/api/v1/Security/Account/ForgotPassword/ana@exemplo.com", Api.Requests.Single().Request.RequestUri!.AbsolutePath);
+        Assert.Equal("/api/v1/Security/Account/ForgotPassword/ana%40exemplo.com", Api.Requests.Single().Request.RequestUri!.AbsolutePath);
         Assert.Equal(text ?? Resource.Error, cut.Find(toast + " .toast-body").TextContent);
     }
 
@@ -109,7 +109,7 @@ public class AccountTests : ClientTest
         cut.Find("input").Change("ana@exemplo.com");
         cut.Find("form").Submit();
 
-        Assert.Equal("/api/v1/Security/Account/ResendEmailConfirmation/ana@exemplo.com", Api.Requests.Single().Request.RequestUri!.AbsolutePath);
+        Assert.Equal("/api/v1/Security/Account/ResendEmailConfirmation/ana%40exemplo.com", Api.Requests.Single().Request.RequestUri!.AbsolutePath);
         Assert.Equal(text ?? Resource.Error, cut.Find(toast + " .toast-body").TextContent);
     }
 }

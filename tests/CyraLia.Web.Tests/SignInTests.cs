@@ -38,7 +38,7 @@ public class SignInTests : ClientTest
 
         var cut = SubmitLogin("ana@exemplo.com", "Senha1!");
 
-        Assert.Equal(Resource.UserAccountConfirmation, cut.Find("p.invalid-feedback").TextContent);
+        Assert.Equal(Resource.UserAccountConfirmation, cut.Find("p.invalid-feedback.d-block").TextContent);
         Assert.NotNull(cut.Find("a[href=reenviar-email]"));
         Assert.Empty(Storage.Items);
     }
