@@ -101,7 +101,7 @@ public class History : ComponentBase
                     cell.AddComponentParameter(41, "class", "cursor");
                     // Each row's button captures its own item, so the handler knows which history
                     // entry was clicked.
-                    cell.AddComponentParameter(42, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => onToggleClick_Resolved(args, item)));
+                    cell.AddComponentParameter(42, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => OnToggleClick(args, item)));
                     cell.AddComponentParameter(43, "IsToggle", "true");
                     cell.AddComponentParameter(44, "IsPrimary", "true");
                     cell.AddAttribute(45, "ChildContent", (RenderFragment)(icon =>
@@ -134,7 +134,7 @@ public class History : ComponentBase
     /// Sets IsVisible for the clicked item; the spinner flags are set and cleared with no await
     /// between them, so no render shows the spinner.
     /// </summary>
-    private async Task onToggleClick_Resolved(Microsoft.AspNetCore.Components.Web.MouseEventArgs args, HistoryDTO item) {
+    private async Task OnToggleClick(MouseEventArgs args, HistoryDTO item) {
         ShowSpinner = true;
         IsVisible = true;
         ShowSpinner = false;
