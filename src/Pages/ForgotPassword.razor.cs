@@ -89,14 +89,14 @@ public class ForgotPassword : ComponentBase, IDisposable
         builder.OpenComponent<EditForm>(25);
         builder.AddComponentParameter(26, "class", "row g-3 needs-validation");
         builder.AddComponentParameter(27, "Model", Input);
-        builder.AddComponentParameter(28, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, LoginUser));
+        builder.AddComponentParameter(28, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, ForgotPasswordHandler));
         builder.AddComponentParameter(29, "FormName", "login");
         // Rebuilt on every render, so errorMessage, isButtonDisable and Input.Email are read fresh
         // each time.
         builder.AddAttribute(30, "ChildContent", (RenderFragment<EditContext>)(context => form =>
         {
-            // Skipped when errorMessage is null or empty; LoginUser sets it to empty before each
-            // attempt.
+            // Skipped when errorMessage is null or empty; ForgotPasswordHandler sets it to empty
+            // before each attempt.
             if (!string.IsNullOrEmpty(errorMessage))
             {
                 form.OpenElement(31, "p");
@@ -159,7 +159,7 @@ public class ForgotPassword : ComponentBase, IDisposable
     /// the button disabled; after 8 seconds it goes to login. A failed status or any exception
     /// re-enables the button and shows an auto-hiding error toast.
     /// </summary>
-    public async Task LoginUser()
+    public async Task ForgotPasswordHandler()
     {
         try
         {
