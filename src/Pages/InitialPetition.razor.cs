@@ -15,7 +15,7 @@ namespace CyraLia.Web.Pages;
 /// Handles initial petition generation in 2 parts
 /// </summary>
 [Authorize]
-[Microsoft.AspNetCore.Components.Route("/peticao-inicial")]
+[Route("/peticao-inicial")]
 public class InitialPetition : ComponentBase
 {
     /// <summary>
@@ -347,7 +347,7 @@ public class InitialPetition : ComponentBase
     /// </summary>
     private List<BlazorBootstrap.ToastMessage> messages = new();
 
-    [Microsoft.AspNetCore.Components.Inject]
+    [Inject]
     private IJuridicoApiService JuridicoApiService { get; set; } = default!;
 
     /// <summary>
