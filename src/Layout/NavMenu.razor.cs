@@ -128,9 +128,10 @@ namespace CyraLia.Web.Layout
         private void OnLocationChanged(object sender, LocationChangedEventArgs e)
         {
             currentUrl = NavigationManager.ToBaseRelativePath(e.Location);
-// Re-renders so the "collapsed" classes follow navigation, since they are computed from the
-// current URI at render time.
-StateHasChanged();        }
+            // Re-renders so the "collapsed" classes follow navigation, since they are computed from
+            // the current URI at render time.
+            StateHasChanged();
+        }
 
         public void Dispose()
         {

@@ -30,7 +30,7 @@ namespace CyraLia.Web.Services
         private readonly HttpClient _httpClient;
         private readonly ILocalStorageService _localStorageService;
         private readonly AuthenticationStateProvider _authenticationStateProvider;
-public JuridicoApiService(
+        public JuridicoApiService(
             HttpClient httpClient,
             ILocalStorageService localStorageService,
             AuthenticationStateProvider authenticationStateProvider)
